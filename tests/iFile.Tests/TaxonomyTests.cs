@@ -97,5 +97,22 @@ namespace iFile.Tests
             TreeNode root = Load("http://127.0.0.1:9/taxonomy/entry.xsd", folder).GetPresentationTree(BalanceSheet);
             Assert.Equal("Balance sheet", root.Nodes[0].Text);
         }
+    
+        [Fact]
+        public void ViewerWindowShowsTheRoleTreesTuplesAndImports()
+        {
+            using (TaxonomyViewerForm form = new TaxonomyViewerForm(EntryPath, Path.GetTempPath()))
+            {
+                form.Show();
+                TreeView tree = form.Controls.OfType<TreeView>().Single();
+                Assert.Equal(new[] { "Presentation", "Calculation", "Definition", "Tuples", EntryPath },
+                    tree.Nodes.Cast<TreeNode>().Select(n => n.Text));
+                Assert.Equal(new[] { BalanceSheet, "http://example.com/sample/role/Details" }, Texts(tree.Nodes[0]));
+                Assert.Equal("Balance sheet", tree.Nodes[0].Nodes[0].Nodes[0].Text);
+                Assert.Equal(new[] { BalanceSheet }, Texts(tree.Nodes[2]));
+                Assert.Equal(2, tree.Nodes[3].Nodes.Count);
+                Assert.Equal(2, tree.Nodes[4].Nodes.Count);
+            }
+        }
     }
 }
