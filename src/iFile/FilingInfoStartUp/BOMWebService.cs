@@ -9,7 +9,6 @@ using System.Text.RegularExpressions;
 using System.Windows.Forms;
 using iFile.FilingInfoStartUp.Properties;
 using System.Security.Cryptography.X509Certificates;
-using iFile.FilingInfoStartUp.FilingInformationPages;
 using System.Net.NetworkInformation;
 using iFile.FilingInformation_Common;
 using iFileCoreBase;
