@@ -110,15 +110,20 @@ namespace iFile.Package
             ShowVersions(sender, e);
         }
 
+        private BOMWebService ServiceForChosenForm()
+        {
+            BOMWebService service = new BOMWebService();
+            service.formId = Convert.ToString(cmbForm.SelectedItem);
+            service.ReportingEndDate = dtpEndDate.Value.Date;
+            return service;
+        }
+
         /// <summary>
         /// All versions of the form, or the latest for the reporting end date.
         /// </summary>
         private void ShowVersions(object sender, EventArgs e)
         {
-            BOMWebService service = new BOMWebService();
-            service.formId = Convert.ToString(cmbForm.SelectedItem);
-            service.ReportingEndDate = dtpEndDate.Value.Date;
-            versions = (List<FormVersiondetails>)service.getformdetails(chkAllVersions.Checked ? "true" : "false");
+            versions = (List<FormVersiondetails>)ServiceForChosenForm().getformdetails(chkAllVersions.Checked ? "true" : "false");
             lstVersions.Items.Clear();
             foreach (FormVersiondetails version in versions)
                 lstVersions.Items.Add(version.Version_Name + "  " + version.ValidFrom.ToShortDateString() + "  " + version.Version_Desc);
@@ -140,10 +145,7 @@ namespace iFile.Package
 
         private void btnCheck_Click(object sender, EventArgs e)
         {
-            BOMWebService service = new BOMWebService();
-            service.formId = Convert.ToString(cmbForm.SelectedItem);
-            service.ReportingEndDate = dtpEndDate.Value.Date;
-            object result = new VerChkLoading(service.CheckVersion).StartBckTask("Checking Version. Please Wait...");
+            object result = new VerChkLoading(ServiceForChosenForm().CheckVersion).StartBckTask("Checking Version. Please Wait...");
             if (Convert.ToString(result) == BOMWebService.useService.ValidVersion)
                 MessageBox.Show("Valid version: " + CommonData.FormName + " " + CommonData.FormVersion);
             else

@@ -129,8 +129,7 @@ namespace iFileCoreBase.Manage
                     ILookup<string, XElement> resources = link.Elements(Link + "label").ToLookup(l => (string)l.Attribute(XLink + "label"));
                     foreach (XElement arc in arcs)
                     {
-                        string id = locators[(string)arc.Attribute(XLink + "from")];
-                        id = id.Substring(id.IndexOf('#') + 1);
+                        string id = TaxonomyManaging.GetId(locators[(string)arc.Attribute(XLink + "from")]);
                         Dictionary<string, string> labels;
                         if (!TaxonomyManaging._DTS.Labels.TryGetValue(id, out labels))
                             TaxonomyManaging._DTS.Labels[id] = labels = new Dictionary<string, string>();

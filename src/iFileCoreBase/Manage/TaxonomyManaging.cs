@@ -87,7 +87,7 @@ namespace iFileCoreBase.Manage
             return _DTS.XsdSchemas.SelectMany(s => s.ComplexTypes).FirstOrDefault(c => c.Name == dataType);
         }
 
-        private static string GetId(string href)
+        internal static string GetId(string href)
         {
             return href.Substring(href.IndexOf('#') + 1);
         }
