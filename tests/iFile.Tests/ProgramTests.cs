@@ -39,6 +39,9 @@ namespace iFile.Tests
         {
             List<FormVersiondetails> forms = (List<FormVersiondetails>)new BOMWebService().CheckVersion();
             Assert.Equal(new[] { "BSR1 2.0", "CAR2 1.0", "ASR3 1.0" }, forms.Select(f => f.formCode + " " + f.Version_Name));
+            // With an end date, a form with no version yet is left out of the list.
+            forms = (List<FormVersiondetails>)new BOMWebService { ReportingEndDate = new DateTime(2020, 6, 30) }.CheckVersion();
+            Assert.Equal(new[] { "BSR1 1.0", "ASR3 1.0" }, forms.Select(f => f.formCode + " " + f.Version_Name));
 
             CommonData.DepartmentId = "INSURANCE";
             forms = (List<FormVersiondetails>)new BOMWebService().CheckVersion();
@@ -85,6 +88,9 @@ namespace iFile.Tests
             List<FormVersiondetails> all = (List<FormVersiondetails>)service.getformdetails("true");
             Assert.Equal(new[] { "1.0", "2.0" }, all.Select(v => v.Version_Name));
             List<FormVersiondetails> latest = (List<FormVersiondetails>)service.getformdetails("false");
+            Assert.Equal("2.0", latest.Single().Version_Name);
+            // No end date: the newest version.
+            latest = (List<FormVersiondetails>)new BOMWebService { formId = "BSR1" }.getformdetails("false");
             Assert.Equal("2.0", latest.Single().Version_Name);
         }
 

@@ -4,6 +4,8 @@ using System.IO;
 using System.Linq;
 using System.Windows.Forms;
 using iFile.TaxonomyViewer;
+using iFileCoreBase.Manage;
+using iFileCoreBase.Objects;
 using Xunit;
 using Colors = iFile.TaxonomyViewer.TaxonomyHelper.TreeviewItemColor;
 
@@ -84,6 +86,9 @@ namespace iFile.Tests
             TreeNode types = root.Nodes[1].Nodes.Cast<TreeNode>().Single();
             Assert.EndsWith("types.xsd", types.Text);
             Assert.True(types.NodeFont.Bold);
+            // Schemas that import each other: the tree stops at the limit.
+            TaxonomyManaging._DTS.XsdSchemas.Single(s => s.FileName == types.Text).Imports.Add(new Import { ImpNs = "http://example.com/sample" });
+            Assert.NotNull(new TaxonomyHelper().GetImportTree(EntryPath));
         }
 
         [Fact]

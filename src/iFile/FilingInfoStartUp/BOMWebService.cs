@@ -175,9 +175,10 @@ namespace iFile.FilingInfoStartUp
 
                                             if (versions == string.Empty)
                                             {
-                                                // An empty pick ends the whole scan at once, so
-                                                // later domains and forms are never examined.
-                                                return BOMWebService.useService.NoVersion;
+                                                // No version yet: later domains may still hold
+                                                // one. With none, lstCopy stays empty and
+                                                // NoVersion is returned below.
+                                                continue;
                                             }
                                             // The index is taken from the part after "_" and is
                                             // used against lst as a whole. Convert.ToInt16 limits
@@ -237,7 +238,7 @@ namespace iFile.FilingInfoStartUp
 
                                         if (versions == string.Empty)
                                         {
-                                            return BOMWebService.useService.NoVersion;
+                                            continue;
                                         }
                                         lstDuplicates.Add(lst[Convert.ToInt16((Regex.Split(versions, "_")[1]))]);
                                     }
@@ -306,7 +307,11 @@ namespace iFile.FilingInfoStartUp
                         {
                             List<FormVersiondetails> lstSorted = lst.Where(f => fmdetails.formCode.ToUpper().Trim() == f.formCode.ToUpper().Trim()).ToList();
                             string version = getlatestversion(lstSorted);
-                            lstCopy.Add(lstSorted[Convert.ToInt16(version.Split('_')[1])]);
+                            // A form with no version on or before the end date is left out.
+                            if (version != string.Empty)
+                            {
+                                lstCopy.Add(lstSorted[Convert.ToInt16(version.Split('_')[1])]);
+                            }
                         }
                     }
                     return lstCopy;
@@ -404,14 +409,15 @@ namespace iFile.FilingInfoStartUp
             }
 
             // Mode "true" returns every version of the form. Any other value returns only the
-            // versions sharing the newest date on or before ReportingEndDate.
+            // versions sharing the newest date on or before ReportingEndDate, or the newest date
+            // overall when no end date is set.
             if (Mode == "true")
             {
                 lstFinal.AddRange(lst);
             }
             else
             {
-                lstFinal.AddRange(getLatestFormdetails(lst, "true"));
+                lstFinal.AddRange(getLatestFormdetails(lst, ReportingEndDate != DateTime.MinValue ? "true" : "false"));
             }
 
             return lstFinal;

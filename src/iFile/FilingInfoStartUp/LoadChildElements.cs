@@ -250,9 +250,9 @@ namespace iFile.FilingInfoStartUp
 
             foreach (XElement ele in objelementList)
             {
-                // Only formName is upper-cased here, so a Name attribute stored in lower or mixed
-                // case never matches. Unlike getCurrency, no match gives an empty list.
-                if (ele.Attribute("Name").Value.Trim() == formName.ToUpper().Trim())
+                // Both names are compared upper-cased. Unlike getCurrency, no match gives an
+                // empty list.
+                if (ele.Attribute("Name").Value.ToUpper().Trim() == formName.ToUpper().Trim())
                 {
                     list.Add(new LoadChildElements { Frequency = ele.Attribute("Frequency").Value.Trim().ToString() });
                 }

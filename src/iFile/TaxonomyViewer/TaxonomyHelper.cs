@@ -247,13 +247,15 @@ namespace iFile.TaxonomyViewer
             }
         }
         /// <summary>
-        /// impX counts completed calls on this instance. Once it exceeds 1000, null is returned and
-        /// the caller drops that branch. impX is public and is never reset in this class.
+        /// impX counts calls on this instance. Once it exceeds 1000, null is returned and the
+        /// caller drops that branch, which also ends schemas that import each other. impX is
+        /// public and is never reset in this class.
         /// </summary>
         public TreeNode GetImportTree(string txPath)
         {
             if (impX > 1000) 
                 return null;
+            impX++;
 
             // m_font is static and must be assigned before the first call, because it is the
             // prototype for the bold font.
@@ -295,9 +297,6 @@ namespace iFile.TaxonomyViewer
                     trn1.Nodes.Add(childTrn1);
                 }
             }
-            // The counter rises only after the subtree is finished. Nested imports are therefore
-            // counted before their parent.
-            impX++;
             return trn1;
         }
         public class DoTaxonomyWorkArgs
