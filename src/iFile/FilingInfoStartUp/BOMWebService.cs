@@ -109,7 +109,7 @@ namespace iFile.FilingInfoStartUp
                 }
                 else
                 {
-                    GetDetailsFromService objStartProcess = new GetDetailsFromService(); ;
+                    GetDetailsFromService objStartProcess = new GetDetailsFromService();
                     // The service path expects this call to leave the version file in Base_Dir. If
                     // the file is absent afterwards, FileNotFound is returned instead of letting
                     // Load throw.
@@ -141,30 +141,27 @@ namespace iFile.FilingInfoStartUp
                         {
                             // Domain codes are trimmed before comparison, but the department ids
                             // are compared exactly as split, including any surrounding spaces.
-                            if (lstdepids.Contains(xEledomain.Attribute("domainCode").Value.ToString().Trim()))
+                            if (lstdepids.Contains(xEledomain.Attribute("domainCode").Value.Trim()))
                             {
-                                foreach (XElement xEleform in (from d in xEledomain.Descendants("formDetails") select d))
+                                foreach (XElement xEleform in xEledomain.Descendants("formDetails"))
                                 {
-                                    var xEleform1 = xEleform;
-
                                     if (formId != string.Empty)
                                     {
                                         // The formId match is exact and case-sensitive. The
                                         // deduplication further down compares form codes trimmed
                                         // and uppercased.
-                                        if (xEleform1.Attribute("formCode").Value.ToString() == formId)
+                                        if (xEleform.Attribute("formCode").Value == formId)
                                         {
-                                            foreach (var xEletax in (from d in xEleform1.Descendants("taxonomyDetails") select d))
+                                            foreach (var xEletax in xEleform.Descendants("taxonomyDetails"))
                                             {
-                                                XElement xEletax1 = xEletax;
                                                 lst.Add(new FormVersiondetails()
                                                 {
-                                                    EntryPointName = xEletax1.Element("entryPointName").Value.ToNullString(),
-                                                    ValidFrom = Convert.ToDateTime(xEletax1.Element("validFromDate").Value.ToNullString()),
-                                                    Version_Desc = xEletax1.Element("versionDesc").Value.ToNullString(),
-                                                    Version_Name = xEletax1.Element("versionNum").Value.ToNullString(),
-                                                    formCode = xEletax1.Attribute("formCode").Value.ToNullString(),
-                                                    formName = xEletax1.Attribute("formName").Value.ToNullString()
+                                                    EntryPointName = xEletax.Element("entryPointName").Value.ToNullString(),
+                                                    ValidFrom = Convert.ToDateTime(xEletax.Element("validFromDate").Value.ToNullString()),
+                                                    Version_Desc = xEletax.Element("versionDesc").Value.ToNullString(),
+                                                    Version_Name = xEletax.Element("versionNum").Value.ToNullString(),
+                                                    formCode = xEletax.Attribute("formCode").Value.ToNullString(),
+                                                    formName = xEletax.Attribute("formName").Value.ToNullString()
                                                 });
                                             }
 
@@ -188,17 +185,16 @@ namespace iFile.FilingInfoStartUp
                                     }
                                     else
                                     {
-                                        foreach (var xEletax in (from d in xEleform1.Descendants("taxonomyDetails") select d))
+                                        foreach (var xEletax in xEleform.Descendants("taxonomyDetails"))
                                         {
-                                            XElement xEletax1 = xEletax;
                                             lst.Add(new FormVersiondetails()
                                             {
-                                                EntryPointName = xEletax1.Element("entryPointName").Value.ToNullString(),
-                                                ValidFrom = Convert.ToDateTime(xEletax1.Element("validFromDate").Value),
-                                                Version_Desc = xEletax1.Element("versionDesc").Value.ToNullString(),
-                                                Version_Name = xEletax1.Element("versionNum").Value.ToNullString(),
-                                                formCode = xEletax1.Attribute("formCode").Value.ToNullString(),
-                                                formName = xEletax1.Attribute("formName").Value.ToNullString()
+                                                EntryPointName = xEletax.Element("entryPointName").Value.ToNullString(),
+                                                ValidFrom = Convert.ToDateTime(xEletax.Element("validFromDate").Value),
+                                                Version_Desc = xEletax.Element("versionDesc").Value.ToNullString(),
+                                                Version_Name = xEletax.Element("versionNum").Value.ToNullString(),
+                                                formCode = xEletax.Attribute("formCode").Value.ToNullString(),
+                                                formName = xEletax.Attribute("formName").Value.ToNullString()
                                             });
                                         }
                                     }
@@ -210,25 +206,22 @@ namespace iFile.FilingInfoStartUp
                         }
                         else
                         {
-                            foreach (XElement xEleform in (from d in xEledomain.Descendants("formDetails") select d))
+                            foreach (XElement xEleform in xEledomain.Descendants("formDetails"))
                             {
-                                var xEleform1 = xEleform;
-
                                 if (formId != string.Empty)
                                 {
-                                    if (xEleform1.Attribute("formCode").Value.ToString() == formId)
+                                    if (xEleform.Attribute("formCode").Value == formId)
                                     {
-                                        foreach (var xEletax in (from d in xEleform1.Descendants("taxonomyDetails") select d))
+                                        foreach (var xEletax in xEleform.Descendants("taxonomyDetails"))
                                         {
-                                            XElement xEletax1 = xEletax;
                                             lst.Add(new FormVersiondetails()
                                             {
-                                                EntryPointName = xEletax1.Element("entryPointName").Value.ToNullString(),
-                                                ValidFrom = Convert.ToDateTime(xEletax1.Element("validFromDate").Value),
-                                                Version_Desc = xEletax1.Element("versionDesc").Value.ToNullString(),
-                                                Version_Name = xEletax1.Element("versionNum").Value.ToNullString(),
-                                                formCode = xEletax1.Attribute("formCode").Value.ToNullString(),
-                                                formName = xEletax1.Attribute("formName").Value.ToNullString()
+                                                EntryPointName = xEletax.Element("entryPointName").Value.ToNullString(),
+                                                ValidFrom = Convert.ToDateTime(xEletax.Element("validFromDate").Value),
+                                                Version_Desc = xEletax.Element("versionDesc").Value.ToNullString(),
+                                                Version_Name = xEletax.Element("versionNum").Value.ToNullString(),
+                                                formCode = xEletax.Attribute("formCode").Value.ToNullString(),
+                                                formName = xEletax.Attribute("formName").Value.ToNullString()
                                             });
                                         }
 
@@ -245,17 +238,16 @@ namespace iFile.FilingInfoStartUp
                                 }
                                 else
                                 {
-                                    foreach (var xEletax in (from d in xEleform1.Descendants("taxonomyDetails") select d))
+                                    foreach (var xEletax in xEleform.Descendants("taxonomyDetails"))
                                     {
-                                        XElement xEletax1 = xEletax;
                                         lst.Add(new FormVersiondetails()
                                         {
-                                            EntryPointName = xEletax1.Element("entryPointName").Value.ToNullString(),
-                                            ValidFrom = Convert.ToDateTime(xEletax1.Element("validFromDate").Value),
-                                            Version_Desc = xEletax1.Element("versionDesc").Value.ToNullString(),
-                                            Version_Name = xEletax1.Element("versionNum").Value.ToNullString(),
-                                            formCode = xEletax1.Attribute("formCode").Value.ToNullString(),
-                                            formName = xEletax1.Attribute("formName").Value.ToNullString()
+                                            EntryPointName = xEletax.Element("entryPointName").Value.ToNullString(),
+                                            ValidFrom = Convert.ToDateTime(xEletax.Element("validFromDate").Value),
+                                            Version_Desc = xEletax.Element("versionDesc").Value.ToNullString(),
+                                            Version_Name = xEletax.Element("versionNum").Value.ToNullString(),
+                                            formCode = xEletax.Attribute("formCode").Value.ToNullString(),
+                                            formName = xEletax.Attribute("formName").Value.ToNullString()
                                         });
                                     }
                                 }
@@ -347,29 +339,27 @@ namespace iFile.FilingInfoStartUp
                 {
                     if (lstdepids[0] != string.Empty)
                     {
-                        if (lstdepids.Contains(xEledomain.Attribute("domainCode").Value.ToString().Trim()))
+                        if (lstdepids.Contains(xEledomain.Attribute("domainCode").Value.Trim()))
                         {
 
-                            foreach (XElement xEleform in (from d in xEledomain.Descendants("formDetails") select d))
+                            foreach (XElement xEleform in xEledomain.Descendants("formDetails"))
                             {
-                                var xEleform1 = xEleform;
                                 // Entries are collected only when formId is set. With an empty
                                 // formId the result is always an empty list.
                                 if (formId != string.Empty)
                                 {
-                                    if (formId == xEleform1.Attribute("formCode").Value.ToString())
+                                    if (formId == xEleform.Attribute("formCode").Value)
                                     {
-                                        foreach (var xEletax in (from d in xEleform1.Descendants("taxonomyDetails") select d))
+                                        foreach (var xEletax in xEleform.Descendants("taxonomyDetails"))
                                         {
-                                            XElement xEletax1 = xEletax;
                                             lst.Add(new FormVersiondetails()
                                             {
-                                                EntryPointName = xEletax1.Element("entryPointName").Value.ToNullString(),
-                                                ValidFrom = Convert.ToDateTime(xEletax1.Element("validFromDate").Value),
-                                                Version_Desc = xEletax1.Element("versionDesc").Value.ToNullString(),
-                                                Version_Name = xEletax1.Element("versionNum").Value.ToNullString(),
-                                                formCode = xEletax1.Attribute("formCode").Value.ToNullString(),
-                                                formName = xEletax1.Attribute("formName").Value.ToNullString()
+                                                EntryPointName = xEletax.Element("entryPointName").Value.ToNullString(),
+                                                ValidFrom = Convert.ToDateTime(xEletax.Element("validFromDate").Value),
+                                                Version_Desc = xEletax.Element("versionDesc").Value.ToNullString(),
+                                                Version_Name = xEletax.Element("versionNum").Value.ToNullString(),
+                                                formCode = xEletax.Attribute("formCode").Value.ToNullString(),
+                                                formName = xEletax.Attribute("formName").Value.ToNullString()
                                             });
                                         }
                                     }
@@ -380,24 +370,22 @@ namespace iFile.FilingInfoStartUp
                     }
                     else
                     {
-                        foreach (XElement xEleform in (from d in xEledomain.Descendants("formDetails") select d))
+                        foreach (XElement xEleform in xEledomain.Descendants("formDetails"))
                         {
-                            var xEleform1 = xEleform;
                             if (formId != string.Empty)
                             {
-                                if (formId == xEleform1.Attribute("formCode").Value.ToString())
+                                if (formId == xEleform.Attribute("formCode").Value)
                                 {
-                                    foreach (var xEletax in (from d in xEleform1.Descendants("taxonomyDetails") select d))
+                                    foreach (var xEletax in xEleform.Descendants("taxonomyDetails"))
                                     {
-                                        XElement xEletax1 = xEletax;
                                         lst.Add(new FormVersiondetails()
                                         {
-                                            EntryPointName = xEletax1.Element("entryPointName").Value.ToNullString(),
-                                            ValidFrom = Convert.ToDateTime(xEletax1.Element("validFromDate").Value),
-                                            Version_Desc = xEletax1.Element("versionDesc").Value.ToNullString(),
-                                            Version_Name = xEletax1.Element("versionNum").Value.ToNullString(),
-                                            formCode = xEletax1.Attribute("formCode").Value.ToNullString(),
-                                            formName = xEletax1.Attribute("formName").Value.ToNullString()
+                                            EntryPointName = xEletax.Element("entryPointName").Value.ToNullString(),
+                                            ValidFrom = Convert.ToDateTime(xEletax.Element("validFromDate").Value),
+                                            Version_Desc = xEletax.Element("versionDesc").Value.ToNullString(),
+                                            Version_Name = xEletax.Element("versionNum").Value.ToNullString(),
+                                            formCode = xEletax.Attribute("formCode").Value.ToNullString(),
+                                            formName = xEletax.Attribute("formName").Value.ToNullString()
                                         });
                                     }
                                 }
@@ -435,9 +423,8 @@ namespace iFile.FilingInfoStartUp
             List<DateTime> lstDates = new List<DateTime>();
             if (ReportingEndDate != DateTime.MinValue)
             {
-                foreach (var per in lst)
+                foreach (var fmdetails in lst)
                 {
-                    FormVersiondetails fmdetails = per;
                     if (fmdetails.ValidFrom <= ReportingEndDate)
                     {
                         lstDates.Add(fmdetails.ValidFrom);
@@ -446,9 +433,8 @@ namespace iFile.FilingInfoStartUp
                 if (lstDates.Count > 0)
                 {
                     DateTime max = lstDates.Max();
-                    foreach (var per in lst)
+                    foreach (var fmdetails in lst)
                     {
-                        var fmdetails = per;
                         count = count + 1;
                         if (fmdetails.ValidFrom == max)
                         {
@@ -464,17 +450,15 @@ namespace iFile.FilingInfoStartUp
             }
             else
             {
-                foreach (var per in lst)
+                foreach (var fmdetails in lst)
                 {
-                    FormVersiondetails fmdetails = per;
                     lstDates.Add(fmdetails.ValidFrom);
                 }
                 // With no end date and an empty lst, Max throws InvalidOperationException. In
                 // CheckVersion this reaches the catch and makes the method return null.
                 DateTime max = lstDates.Max();
-                foreach (var per in lst)
+                foreach (var fmdetails in lst)
                 {
-                    var fmdetails = per;
                     count = count + 1;
                     if (fmdetails.ValidFrom == max)
                     {
