@@ -143,8 +143,7 @@ namespace iFile.FilingInfoStartUp
 
                 foreach (string elem in selected)
                 {
-                    string name = elem;
-                    list.Add(new LoadChildElements { Value = name.ToString().Trim() });
+                    list.Add(new LoadChildElements { Value = elem.Trim() });
                 }
             }
             else
@@ -154,16 +153,13 @@ namespace iFile.FilingInfoStartUp
 
                 foreach (string elem in selected1)
                 {
-                    string name = elem;
-                    list.Add(new LoadChildElements { Value = name.ToString().Trim() });
+                    list.Add(new LoadChildElements { Value = elem.Trim() });
                 }
             }
 
             // Sorting is ordinal by the trimmed value under the current culture, so " B" and "A"
             // become "A", "B".
-            List<LoadChildElements> objElement = list.OrderBy(f => f.Value).ToList();
-
-            return objElement;
+            return list.OrderBy(f => f.Value).ToList();
 
         }
 
@@ -245,8 +241,7 @@ namespace iFile.FilingInfoStartUp
 
             XDocument doc = XDocument.Load(CommonVar.folderPath + "\\FormWiseCurrency.xml");
          
-            List<XElement> objelementList = doc.Descendants("Form").
-                Select(xele => xele).ToList();
+            List<XElement> objelementList = doc.Descendants("Form").ToList();
 
             foreach (XElement ele in objelementList)
             {
@@ -278,7 +273,7 @@ namespace iFile.FilingInfoStartUp
             // Every element nested under any Departments node becomes an entry and must carry a
             // Value attribute.
             List<XElement> objelementList = doc.Descendants("Departments").
-                Select(xele => xele).Descendants().ToList();
+                Descendants().ToList();
 
             foreach (XElement ele in objelementList)
             {
@@ -307,8 +302,7 @@ namespace iFile.FilingInfoStartUp
 
                 XDocument doc = XDocument.Load(CommonVar.folderPath + "\\LoadScoping.xml");
              
-                List<XElement> elementList = doc.Root.Descendants("SQuestion").
-                    Select(xele => xele).ToList();
+                List<XElement> elementList = doc.Root.Descendants("SQuestion").ToList();
                 List<XElement> objelementList = elementList.Descendants("Return").Where(ele => ele.Attribute("Name").Value.ToUpper().Trim() == returnName.ToUpper().Trim()).
                     Descendants().ToList();
                 foreach (XElement ele in objelementList)
@@ -369,7 +363,7 @@ namespace iFile.FilingInfoStartUp
         public class ScopingQst
         {
             private string _qstn;
-            private string _valueList;
+            private string _value;
             private string _id;
             private string _type;
 
@@ -380,8 +374,8 @@ namespace iFile.FilingInfoStartUp
             }
             public string Value
             {
-                get { return _valueList; }
-                set { _valueList = value ;}
+                get { return _value; }
+                set { _value = value ;}
             }
             public string ID
             {
