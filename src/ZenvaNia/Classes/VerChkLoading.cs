@@ -110,14 +110,12 @@ namespace ZenvaNia.Classes
         /// </summary>
         public object StartBckTask(string msg)
         {
-            object obj = new object();
             this.label1.Text = msg;
             bgw.RunWorkerAsync(); 
             
             this.ShowDialog();
-            obj = ResultObj;
             
-            return obj;
+            return ResultObj;
 
         }
         #endregion

@@ -42,10 +42,9 @@ namespace iFile.TaxonomyViewer
         /// </summary>
         private void LoadTaxonomy()
         {
-            DoTaxonomyWorkArgs obperams = tx_args;
-            TaxonomyLoading tl = new TaxonomyLoading(obperams.downloadTaxonomyFolder, obperams.prx, (BackgroundWorker)null);
+            TaxonomyLoading tl = new TaxonomyLoading(tx_args.downloadTaxonomyFolder, tx_args.prx, null);
 
-            tl.LoadEntireTaxonomy(obperams.entryPath, obperams.LoadAllLinkbases, true);
+            tl.LoadEntireTaxonomy(tx_args.entryPath, tx_args.LoadAllLinkbases, true);
         }
         private void DoWorkAfterComplete()
         {
@@ -108,7 +107,7 @@ namespace iFile.TaxonomyViewer
             TreeNode childTrn = new TreeNode();
             // Calculation and definition trees always use the standard label role. Presentation
             // trees use each arc's preferred label.
-            childTrn.Text = txm.GetLabelValue(calArc.ToHref, "http://www.xbrl.org/2003/role/label");
+            childTrn.Text = txm.GetLabelValue(calArc.ToHref, TaxonomyManaging.StandardLabel);
             childTrn.Tag = calArc;
 
             XsdElement xsdEl = txm.GetElementDetailByHref(calArc.ToHref);
@@ -140,7 +139,7 @@ namespace iFile.TaxonomyViewer
         private void GetDefinitionTreeRecursive(DefinitionArc dfArc, ref TreeNode trn)
         {
             TreeNode childTrn = new TreeNode();
-            childTrn.Text = txm.GetLabelValue(dfArc.ToHref, "http://www.xbrl.org/2003/role/label");
+            childTrn.Text = txm.GetLabelValue(dfArc.ToHref, TaxonomyManaging.StandardLabel);
             childTrn.Tag = dfArc;
 
             XsdElement xsdEl = txm.GetElementDetailByHref(dfArc.ToHref);
